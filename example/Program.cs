@@ -1,26 +1,21 @@
-// Plays the Eco server's part for the mod: places the players, finds the chat commands by their
-// attributes, runs each typed line `Name: /command arguments` and prints what every player was shown.
+// Plays the Eco server's part: places the players, runs their typed chat commands through the mod
+// and prints what each player was shown.
 using Eco.Gameplay.Players;
 using Eco.Gameplay.Systems.Messaging.Chat;
 using Eco.Gameplay.Systems.Messaging.Chat.Channels;
 using Eco.Gameplay.Systems.Messaging.Chat.Commands;
 using Eco.Mods.SOLDAFEN.RolePlay;
 using Eco.Shared.IoC;
-using System;
-using System.Collections.Generic;
-using System.Linq;
 using System.Numerics;
 using System.Reflection;
 
 ServiceHolder<IChatManager>.Obj = new ChatManager();
-var players = new List<User>();
+var players = ChannelManager.Obj.Get(SpecialChannel.General).ChatRecipients;
 foreach (var arg in args)
 {
     var place = arg.Replace("muted:", "").Split('@');
-    var xyz = place[1].Split(',').Select(float.Parse).ToArray();
-    var player = new User { Name = place[0], Position = new Vector3(xyz[0], xyz[1], xyz[2]) };
+    var player = new User { Name = place[0], Position = new Vector3(place[1].Split(',').Select(float.Parse).ToArray()) };
     players.Add(player);
-    ChannelManager.Obj.Get(SpecialChannel.General).ChatRecipients.Add(player);
     if (arg.StartsWith("muted:")) { UserManager.Config.UserPermission.MuteList.Add(player); }
 }
 

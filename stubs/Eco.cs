@@ -1,13 +1,10 @@
-// Stand-in for the Eco game server's assemblies, which no registry serves: it holds only what the
-// RolePlay mod calls, written from those calls, so that the mod builds and runs without the game.
+// Stand-in for the Eco game server's assemblies: it holds only what the RolePlay mod calls.
 using Eco.Gameplay.Players;
 using Eco.Gameplay.Systems.Messaging.Chat.Channels;
 using Eco.Shared.Localization;
 using Eco.Shared.Networking;
 using Eco.Shared.Utils;
 using Eco.Shared.Voxel;
-using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.Numerics;
 
@@ -46,7 +43,6 @@ namespace Eco.Shared.Networking
 {
     public class Client
     {
-        // What this player's client was shown, in order.
         public List<string> Shown { get; } = new();
     }
 }
@@ -73,16 +69,14 @@ namespace Eco.Shared.Utils
 
 namespace Eco.Shared.Voxel
 {
-    public readonly record struct Vector3i(int X, int Y, int Z);
-
     public static class World
     {
-        // The stand-in's world does not wrap around.
+        // The stand-in's world does not wrap.
         public static float WrappedDistance(Vector3 a, Vector3 b) => Vector3.Distance(a, b);
 
         extension(Vector3 position)
         {
-            public Vector3i XYZi => new((int)MathF.Floor(position.X), (int)MathF.Floor(position.Y), (int)MathF.Floor(position.Z));
+            public (int X, int Y, int Z) XYZi => ((int)position.X, (int)position.Y, (int)position.Z);
         }
     }
 }
@@ -128,7 +122,7 @@ namespace Eco.Gameplay.GameActions
     public class ChatSent
     {
         public string Tag { get; init; }
-        public Vector3i ActionLocation { get; init; }
+        public (int X, int Y, int Z) ActionLocation { get; init; }
         public User Citizen { get; init; }
         public string Message { get; init; }
     }
@@ -155,11 +149,7 @@ namespace Eco.Gameplay.Systems.Messaging.Chat.Channels
         public static ChannelManager Obj { get; } = new();
         readonly Dictionary<SpecialChannel, Channel> channels = new();
 
-        public Channel Get(SpecialChannel channel)
-        {
-            if (!channels.ContainsKey(channel)) { channels[channel] = new Channel { ChatTag = channel.ToString() }; }
-            return channels[channel];
-        }
+        public Channel Get(SpecialChannel channel) => channels.TryGetValue(channel, out var found) ? found : channels[channel] = new Channel { ChatTag = channel.ToString() };
     }
 }
 
