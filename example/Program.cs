@@ -34,7 +34,7 @@ while ((line = Console.ReadLine()) != null)
     var words = said[^1].Trim().TrimStart('/').Split(' ', 2);
     var rest = words.Length > 1 ? words[1] : "";
     var command = commands.Find(method => Sub(method) == null && Is(method.Name, words[0]));
-    var subCommands = commands.Where(method => Is(Sub(method)?.Parent, command?.Name)).ToList();
+    var subCommands = commands.Where(method => command != null && Is(Sub(method)?.Parent, command.Name)).ToList();
     if (subCommands.Count > 0 && rest != "")
     {
         words = rest.Split(' ', 2);
