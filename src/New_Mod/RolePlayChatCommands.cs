@@ -88,7 +88,7 @@ namespace Eco.Mods.SOLDAFEN.RolePlay
 
 
 
-        private static Result SendChatDistance(User sender, LocString message, float range = 15)
+        private static Result SendChatDistance(User sender, LocString message, float range = defaultRange)
         {
             var msg = new ChatMessage(null, ChannelManager.Obj.Get(SpecialChannel.General), message);
             return PrepareAndSend(sender, msg, range);
