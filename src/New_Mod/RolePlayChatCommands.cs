@@ -27,7 +27,7 @@ namespace Eco.Mods.SOLDAFEN.RolePlay
         {
             if (string.IsNullOrEmpty(message)) { return; }
 
-            SendChatDistance(user, (Localizer.Do($"{user.Name} Shout: {message}")), 50);
+            SendChatDistance(user, Localizer.Do($"{user.Name} Shout: {message}"), 50);
         }
 
         [ChatSubCommand("RP", "Whisper message for distance 5m", "w", ChatAuthorizationLevel.User)]
@@ -35,7 +35,7 @@ namespace Eco.Mods.SOLDAFEN.RolePlay
         {
             if (string.IsNullOrEmpty(message)) { return; }
 
-            SendChatDistance(user, (Localizer.Do($"{user.Name} Whisper: {message}")), 5);
+            SendChatDistance(user, Localizer.Do($"{user.Name} Whisper: {message}"), 5);
         }
 
         [ChatSubCommand("RP", "Your character action, from first person", "me", ChatAuthorizationLevel.User)]
@@ -43,7 +43,7 @@ namespace Eco.Mods.SOLDAFEN.RolePlay
         {
             if (string.IsNullOrEmpty(message)) { return; }
 
-            SendChatDistance(user, (Localizer.Do($"IC: {user.Name} {message}")), defaultRange);
+            SendChatDistance(user, Localizer.Do($"IC: {user.Name} {message}"), defaultRange);
         }
 
         [ChatSubCommand("RP", "Action from third person view, you can describe something", "do", ChatAuthorizationLevel.User)]
@@ -51,7 +51,7 @@ namespace Eco.Mods.SOLDAFEN.RolePlay
         {
             if (string.IsNullOrEmpty(message)) { return; }
 
-            SendChatDistance(user, (Localizer.Do($"IC: {message}")), defaultRange);
+            SendChatDistance(user, Localizer.Do($"IC: {message}"), defaultRange);
         }
 
         [ChatSubCommand("RP", "Describes the situation nearby using multiple arguments", "todo", ChatAuthorizationLevel.User)]
@@ -65,7 +65,7 @@ namespace Eco.Mods.SOLDAFEN.RolePlay
                 return;
             }
 
-            SendChatDistance(user, (Localizer.Do($"IC: {user.Name} {action} * {description}")), defaultRange);
+            SendChatDistance(user, Localizer.Do($"IC: {user.Name} {action} * {description}"), defaultRange);
         }
 
         [ChatSubCommand("RP", "Attempt with two possible outcomes (Success or Fail)", "try", ChatAuthorizationLevel.User)]
@@ -75,7 +75,7 @@ namespace Eco.Mods.SOLDAFEN.RolePlay
 
             var outcome = RandomUtil.CoinToss() ? Text.Color("42DA2D", Localizer.DoStr("Success")) : Text.Color("FD0404", Localizer.DoStr("Fail"));
 
-            SendChatDistance(user, (Localizer.Do($"IC: {user.Name} try {message} [ {outcome} ]")), defaultRange);
+            SendChatDistance(user, Localizer.Do($"IC: {user.Name} try {message} [ {outcome} ]"), defaultRange);
         }
 
         [ChatSubCommand("RP", "Out Of Character message", "ooc", ChatAuthorizationLevel.User)]
@@ -83,7 +83,7 @@ namespace Eco.Mods.SOLDAFEN.RolePlay
         {
             if (string.IsNullOrEmpty(message)) { return; }
 
-            SendChat(user, (Localizer.Do($"{user.Name} OOC: {message}")));
+            SendChat(user, Localizer.Do($"{user.Name} OOC: {message}"));
         }
 
 
